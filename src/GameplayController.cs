@@ -34,7 +34,7 @@ public class GameplayController : MonoBehaviour {
     }
 
     private void InitializeGameplay() {
-        _player = _spawner.SpawnWithReturn(_playerPrefab, Vector3.zero).GetComponent<Player>();
+        _player = _spawner.SpawnWithReturn(_playerPrefab, Vector3.zero, null, null, "Player").GetComponent<Player>();
         GetComponent<CameraController>().AssingPlayerTransform(_player.transform);
         // Kept inactive after spawning; ActivateGameplay is what shows it.
         _player.gameObject.SetActive(false);

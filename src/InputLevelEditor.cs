@@ -906,8 +906,6 @@ public class InputLevelEditor : InputListener
         {
             if (cellObject.VoxelType != VoxelType.Empty)
             {
-                GetComponent<LevelController>().DeleteLevelVoxel(cellObject);
-
                 // The spawner and end-level flags are cleared here so each can be placed again.
                 // These type checks come before ResetVoxelObject.
                 if (cellObject.VoxelType == VoxelType.PlayerSpawner)
@@ -919,7 +917,9 @@ public class InputLevelEditor : InputListener
                     GetComponent<LevelController>().IsEndLevelActive = false;
                 }
 
-                // The reset is done last, after the type has been read by the checks above.
+                // The delete resets the cell, so it and the reset are done last, after the type has
+                // been read by the checks above.
+                GetComponent<LevelController>().DeleteLevelVoxel(cellObject);
                 cellObject.ResetVoxelObject();
             }
         }

@@ -92,9 +92,9 @@ public class Level : MonoBehaviour
 
                             if (_type == VoxelType.Grass)
                             {
-                                // With _sizeY at 0 this checks the start cell itself, which is
-                                // always set here, so grass is never generated at this point.
-                                if (!_levelSpots[x, y + _sizeY, z])
+                                // Grass goes on the start cell when the cell above is empty or
+                                // it is the top of the grid.
+                                if (y + 1 == _gridData.GridSize.Y_Size || !_levelSpots[x, y + 1, z])
                                 {
                                     _controller.GenerateGrassAtPosition(_startPosition);
                                 }

@@ -18,6 +18,8 @@ public class MainMenuLevelObject : MonoBehaviour
         if (_objectType == MainMenuObjectType.CampaignObject)
         {
             _controller = FindObjectOfType<MainMenuController>();
+            // Each enable adds the listener again, so the one from the last enable goes first.
+            _actionButton.onClick.RemoveListener(EraseCampaign);
             _actionButton.onClick.AddListener(EraseCampaign);
         }
     }

@@ -71,7 +71,7 @@ public class Spawner
 		_parent = null;
 	}
 
-	public GameObject SpawnWithReturn(GameObject objectToSpawn, Vector3 spawnPosition, Pool poolObject, Transform parent, string objectName, bool beginActive)
+	public GameObject SpawnWithReturn(GameObject objectToSpawn, Vector3 spawnPosition, Pool poolObject, Transform parent, string objectName, bool beginActive = true)
     {
 		Transform _parent = null;
 

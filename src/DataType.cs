@@ -1,0 +1,6 @@
+public enum DataType
+{
+    Level,
+    Campaign,
+    ShareCampaign
+}

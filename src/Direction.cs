@@ -1,0 +1,9 @@
+public enum Direction
+{
+    Forward,
+    Backward,
+    Left,
+    Right,
+    Up,
+    Down
+}

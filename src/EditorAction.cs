@@ -1,0 +1,19 @@
+public enum EditorAction
+{
+    Select,
+    DeSelect,
+    Erase,
+    Rock,
+    Ramp,
+    Stone,
+    Grass,
+    Metal,
+    Bricks,
+    Movable,
+    Water,
+    PlayerSpawner,
+    Detector,
+    Circuit,
+    Listener,
+    EndLevel
+}

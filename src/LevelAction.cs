@@ -1,0 +1,5 @@
+public interface LevelAction
+{
+    void Do();
+    void UnDo();
+}

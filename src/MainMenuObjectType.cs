@@ -1,0 +1,6 @@
+public enum MainMenuObjectType
+{
+    CampaignObject,
+    CampaignLevelObject,
+    GlobalLevelObject
+}

@@ -1,0 +1,6 @@
+public enum MeshType
+{
+    Quad,
+    Triangle,
+    Cube
+}
