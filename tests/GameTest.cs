@@ -86,14 +86,14 @@ public abstract class GameTest : IDisposable
 
     /// <summary>
     /// A level that uses every play rule: a floor, the spawner at (1,1,1) with a wall to its west, a
-    /// sign post at (1,1,3), a movable block at (4,1,1) in front of a detector at (6,1,1), and a
+    /// sign post at (1,1,4), a movable block at (4,1,1) in front of a detector at (6,1,1), and a
     /// wire (6,1,2)-(7,1,2) joined to a listener, a bridge and the end level.
     /// </summary>
     protected void SavePuzzle(string name)
     {
         SaveLevel(name, Floor(9, 5).Concat(new[]
         {
-            Voxel(VoxelType.PlayerSpawner, 1, 1, 1), Voxel(VoxelType.Bricks, 0, 1, 1), Voxel(VoxelType.SignPost, 1, 1, 3, "Push the block"),
+            Voxel(VoxelType.PlayerSpawner, 1, 1, 1), Voxel(VoxelType.Bricks, 0, 1, 1), Voxel(VoxelType.SignPost, 1, 1, 4, "Push the block"),
             Voxel(VoxelType.Movable, 4, 1, 1), Voxel(VoxelType.Detector, 6, 1, 1), Voxel(VoxelType.Circuit, 6, 1, 2),
             Voxel(VoxelType.Circuit, 7, 1, 2), Voxel(VoxelType.Listener, 8, 1, 2), Voxel(VoxelType.EndLevel, 7, 1, 3),
             Voxel(VoxelType.Bridge, 6, 1, 3),
