@@ -146,6 +146,9 @@ public class MainMenuTests : GameTest
         new SerializeData().DoSerializeData(new DataToSave(share), escaping);
         OpenMenu();
         Run("click CampaignEditorButton");
+        Answer("");
+        Run("click ImportCampaignButton");
+        Assert.Empty(GameAssets.GlobalData.Campaigns);
 
         Answer(escaping);
         Run("click ImportCampaignButton");

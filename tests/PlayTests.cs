@@ -78,6 +78,7 @@ public class PlayTests : GameTest
         Play("Puzzle");
         Run("key Space");
         Assert.Contains("Cant interact", Log);
+        Assert.False(Find("Player/Arrow").activeSelf);
 
         Run("key D 36", "keydown Space", "frames 40", "key W 5");
         Assert.True(Find("Player/Arrow").activeSelf);
