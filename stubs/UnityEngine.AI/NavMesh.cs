@@ -7,10 +7,7 @@ namespace UnityEngine.AI
 {
     public enum NavMeshCollectGeometry { RenderMeshes, PhysicsColliders }
 
-    public struct NavMeshBuildSettings
-    {
-        public int agentTypeID;
-    }
+    public struct NavMeshBuildSettings { }
 
     public struct NavMeshBuildMarkup { }
 
@@ -38,7 +35,7 @@ namespace UnityEngine.AI
             return new NavMeshDataInstance();
         }
 
-        public static NavMeshBuildSettings GetSettingsByID(int agentTypeID) => new NavMeshBuildSettings { agentTypeID = agentTypeID };
+        public static NavMeshBuildSettings GetSettingsByID(int agentTypeID) => new NavMeshBuildSettings();
 
         /// <summary>The highest walkable top under the point that is no more than a step above it.</summary>
         internal static float? SurfaceBelow(Vector3 point, float stepHeight)

@@ -21,13 +21,6 @@ namespace UnityEngine.EventSystems
     {
         public static EventSystem current => Engine.LiveComponents<EventSystem>().FirstOrDefault();
 
-        public bool IsPointerOverGameObject()
-        {
-            var results = new List<RaycastResult>();
-            RaycastAll(new PointerEventData(this) { position = Input.mousePosition }, results);
-            return results.Count > 0;
-        }
-
         public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
         {
             raycastResults.Clear();

@@ -22,8 +22,6 @@ namespace UnityEngine.Localization
         [SerializeField] private string _table;
         [SerializeField] private string _entry;
 
-        public LocalizedString() { }
-
         public LocalizedString(string table, string entry)
         {
             _table = table;

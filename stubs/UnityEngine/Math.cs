@@ -17,11 +17,6 @@ namespace UnityEngine
         public static Vector2 zero => new Vector2(0, 0);
         public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
         public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
-        public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
-        public static bool operator ==(Vector2 a, Vector2 b) => (a.x - b.x) * (a.x - b.x) + (a.y - b.y) * (a.y - b.y) < 1e-10f;
-        public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
-        public override bool Equals(object o) => o is Vector2 v && x == v.x && y == v.y;
-        public override int GetHashCode() => x.GetHashCode() ^ y.GetHashCode() << 2;
         public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1})", x, y);
     }
 
@@ -35,8 +30,6 @@ namespace UnityEngine
             this.y = y;
             this.z = z;
         }
-
-        public Vector3(float x, float y) : this(x, y, 0) { }
 
         public static Vector3 zero => new Vector3(0, 0, 0);
         public static Vector3 one => new Vector3(1, 1, 1);
@@ -99,7 +92,6 @@ namespace UnityEngine
         public static bool operator !=(Vector3Int a, Vector3Int b) => !(a == b);
         public override bool Equals(object o) => o is Vector3Int v && this == v;
         public override int GetHashCode() => x ^ y << 2 ^ z >> 2;
-        public override string ToString() => $"({x}, {y}, {z})";
     }
 
     public struct Quaternion
@@ -288,8 +280,6 @@ namespace UnityEngine
             (float)(this[1, 0] * p.x + this[1, 1] * p.y + this[1, 2] * p.z + this[1, 3]),
             (float)(this[2, 0] * p.x + this[2, 1] * p.y + this[2, 2] * p.z + this[2, 3]));
 
-        public Vector3 MultiplyVector(Vector3 v) => MultiplyPoint(v) - MultiplyPoint(Vector3.zero);
-
         /// <summary>Gauss-Jordan inverse of the full matrix.</summary>
         public Matrix4x4 inverse
         {
@@ -381,7 +371,6 @@ namespace UnityEngine
 
         internal static void Reset() => _random = new System.Random(1);
         public static float Range(float min, float max) => min + (float)_random.NextDouble() * (max - min);
-        public static int Range(int min, int max) => max <= min ? min : _random.Next(min, max);
     }
 
     public struct Color
@@ -406,7 +395,6 @@ namespace UnityEngine
             return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
         }
 
-        public override string ToString() => string.Format(CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);
     }
 
     public struct Bounds
@@ -430,11 +418,6 @@ namespace UnityEngine
             min.x < other.max.x - margin && max.x > other.min.x + margin &&
             min.y < other.max.y - margin && max.y > other.min.y + margin &&
             min.z < other.max.z - margin && max.z > other.min.z + margin;
-
-        public void Encapsulate(Bounds other)
-        {
-            this = FromMinMax(Vector3.Min(min, other.min), Vector3.Max(max, other.max));
-        }
     }
 
     public struct LayerMask

@@ -30,7 +30,6 @@ namespace UnityEngine
         public override int GetHashCode() => base.GetHashCode();
         public override string ToString() => name + " (" + GetType().Name + ")";
 
-        public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null, null, null);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Clone(original, parent, null, null);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Cloner.Clone(original, null, position, rotation);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Cloner.Clone(original, parent, position, rotation);
@@ -104,7 +103,6 @@ namespace UnityEngine
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
-        public Component GetComponent(Type type) => Components.FirstOrDefault(c => type.IsInstanceOfType(c) && !IsNull(c));
         public T GetComponent<T>() => (T)(object)Components.FirstOrDefault(c => c is T && !IsNull(c));
         public Component[] GetComponents() => Components.Where(c => !IsNull(c)).ToArray();
 
@@ -155,11 +153,9 @@ namespace UnityEngine
 
         public GameObject gameObject => _gameObject;
         public Transform transform => _gameObject.transform;
-        public string tag => _gameObject.tag;
         public override string name { get => _gameObject.name; set => _gameObject.name = value; }
 
         public T GetComponent<T>() => _gameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => _gameObject.GetComponent(type);
         public bool TryGetComponent<T>(out T component) => _gameObject.TryGetComponent(out component);
         public T GetComponentInChildren<T>() => _gameObject.GetComponentInChildren<T>();
     }
@@ -190,8 +186,6 @@ namespace UnityEngine
         public Coroutine StartCoroutine(IEnumerator routine) => Coroutines.Start(this, routine);
 
         public void StopCoroutine(IEnumerator routine) => Coroutines.Stop(this, routine);
-
-        public void StopCoroutine(Coroutine routine) => routine?.Stop();
 
         public void StopAllCoroutines() => Coroutines.StopAll(this);
 

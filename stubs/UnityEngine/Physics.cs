@@ -5,14 +5,11 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public class PhysicMaterial : Object
-    {
-        public float dynamicFriction = 0.6f;
-    }
+    public class PhysicMaterial : Object { }
 
-    public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
+    public enum ForceMode { Impulse }
 
-    public enum CollisionDetectionMode { Discrete, Continuous, ContinuousDynamic, ContinuousSpeculative }
+    public enum CollisionDetectionMode { ContinuousSpeculative }
 
     public struct Ray
     {
@@ -39,8 +36,6 @@ namespace UnityEngine
         public bool isTrigger;
         public bool enabled = true;
         public PhysicMaterial material;
-
-        public Rigidbody attachedRigidbody => GetComponent<Rigidbody>();
 
         /// <summary>The collider's boxes in its own space.</summary>
         internal virtual IEnumerable<Bounds> LocalBoxes() => Enumerable.Empty<Bounds>();
@@ -106,12 +101,8 @@ namespace UnityEngine
         public Vector3 centerOfMass;
         public CollisionDetectionMode collisionDetectionMode;
 
-        public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode) => AddForce(force, mode);
-
-        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
-        {
-            velocity += mode == ForceMode.Impulse ? force / mass : mode == ForceMode.VelocityChange ? force : force / mass * Time.fixedDeltaTime;
-        }
+        /// <summary>An impulse changes the velocity by force / mass; no turning.</summary>
+        public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode) => velocity += force / mass;
 
         public void Sleep() => velocity = Vector3.zero;
     }

@@ -45,7 +45,6 @@ namespace UnityEngine
         public const float FrameTime = 1f / 60f;
 
         public static float deltaTime => FrameTime;
-        public static float fixedDeltaTime => FrameTime;
         public static float time { get; private set; }
         public static int frameCount { get; private set; }
 
@@ -147,8 +146,6 @@ namespace UnityEngine
             ObjectCreationHandling = ObjectCreationHandling.Replace,
             ConstructorHandling = ConstructorHandling.AllowNonPublicDefaultConstructor,
         };
-
-        public static string ToJson(object obj) => ToJson(obj, false);
 
         public static string ToJson(object obj, bool prettyPrint) =>
             JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, _settings);
