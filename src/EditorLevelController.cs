@@ -11,6 +11,8 @@ public class EditorLevelController : MonoBehaviour
     {
         // Looked up again on every enable.
         _controller = FindObjectOfType<LevelController>();
+        // Each enable adds the listener again, so the one from the last enable goes first.
+        _actionButton.onClick.RemoveListener(EraseLevel);
         _actionButton.onClick.AddListener(EraseLevel);
     }
 

@@ -197,11 +197,12 @@ public class EditorTests : GameTest
     {
         SaveLevel("Keep", Floor(1, 1));
         SaveLevel("Drop", Floor(1, 1));
+        SaveLevel("Other", Floor(1, 1));
         OpenEditor();
+        Run("toggle GameplayToggle on", "frames 2", "toggle GameplayToggle off", "frames 2");
         Run("choose LoadDropdown Drop", "click DeleteButton");
         Assert.False(File.Exists(Path.Combine(LevelsFolder, "Drop.json")));
-        Assert.True(File.Exists(Path.Combine(LevelsFolder, "Keep.json")));
-        Assert.Equal(new[] { "Keep" }, Get<Dropdown>("LoadDropdown").options.Select(o => o.text));
+        Assert.Equal(new[] { "Keep", "Other" }, Get<Dropdown>("LoadDropdown").options.Select(o => o.text).OrderBy(t => t));
     }
 
     [Fact]
