@@ -114,7 +114,7 @@ namespace UnityEngine
 
         public T GetComponentInChildren<T>()
         {
-            if (activeInHierarchy || IsAsset)
+            if (activeInHierarchy)
             {
                 var own = GetComponent<T>();
                 if (own != null) return own;
