@@ -39,6 +39,9 @@ public class CameraController : MonoBehaviour
     private void Awake()
     {
         _cameraParent = GameObject.Find("CameraParent");
+        _newXAxisValue = _cameraParent.transform.position.x;
+        _newYAxisValue = _cameraParent.transform.position.y;
+        _newZAxisValue = _cameraParent.transform.position.z;
     }
 
     public void AssingPlayerTransform(Transform player)
@@ -246,8 +249,7 @@ public class CameraController : MonoBehaviour
     }
 
     /// <summary>
-    /// X and z accumulate in fields across calls and start at 0, so the first move clamps straight
-    /// to at least 4 on both axes.
+    /// X and z accumulate in fields across calls, starting from the camera parent's position.
     /// </summary>
     private void SetCameraMove()
     {    

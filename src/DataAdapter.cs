@@ -120,6 +120,11 @@ public class DataAdapter // This class does multiple tascks and will receive dat
 
     public IEnumerator SaveLevelFromEditor(string levelName,LevelData levelData)
     {
+        if (!IsInsideTypeFolder(DataType.Level, levelName))
+        {
+            Debug.LogWarning("Invalid file name: " + levelName);
+            yield break;
+        }
         Debug.Log("Save Level " + levelName);
 
         _uiController.LogInGame("Save level: " + levelName);
@@ -130,8 +135,6 @@ public class DataAdapter // This class does multiple tascks and will receive dat
 
         _serializer = new SerializeData();
 
-        // ExitsFile already runs the path check, so a name leading outside Levels throws here
-        // before any write.
         if (!ExitsFile(DataType.Level, levelName))
         {
             CreateFile(DataType.Level, levelName);                   

@@ -733,7 +733,7 @@ public class LevelController : MonoBehaviour
             GetComponent<UIController>().LogInGame("Not Player Spawner");
             Debug.Log("Not Player Spawner");
             // With no spawner placed, the player falls back to the cell at (0,1,0).
-            return _gridController.GetVoxelObjectByPosition(Vector3.up).GetVoxelPostion();
+            return Vector3.up;
         }
     }
 

@@ -310,6 +310,7 @@ public class MainMenuController : UIController
             {
                 _campaignsDropdown.options.Add(option);
             }
+            _campaignsDropdown.SetValueWithoutNotify(0);
             SelectCampaign(0);
         }
         _campaignsDropdown.Hide();

@@ -138,6 +138,10 @@ public class EditorTests : GameTest
     public void CameraZoomsTurnsAndMovesWithinItsLimits()
     {
         OpenEditor();
+        var parent = Find("CameraParent").transform;
+        Run("key D");
+        Assert.Equal(new Vector3(5.5f, 0, 4.5f), parent.position);
+
         var camera = Get<Camera>("Main Camera");
         Run("scroll 1", "key X");
         Assert.Equal(7f, camera.orthographicSize);
@@ -146,7 +150,6 @@ public class EditorTests : GameTest
         for (int i = 0; i < 20; i++) Run("key X");
         Assert.Equal(9f, camera.orthographicSize);
 
-        var parent = Find("CameraParent").transform;
         Run("key Q", "frames 60");
         Assert.Equal(45f, parent.eulerAngles.y, 3);
         Run("key E", "frames 60", "key E", "frames 60");
@@ -154,8 +157,8 @@ public class EditorTests : GameTest
         Assert.Contains("Stop Camera movement", Log);
 
         Run("key Q", "frames 60", "key W 40", "key R 20");
-        Assert.Equal(new Vector3(4, 9, 15), parent.position);
-        Run("key F 30", "key S 40");
+        Assert.Equal(new Vector3(5.5f, 9, 15), parent.position);
+        Run("key F 30", "key S 40", "key A 10");
         Assert.Equal(new Vector3(4, 0, 4), parent.position);
     }
 
@@ -173,6 +176,9 @@ public class EditorTests : GameTest
         Run("type SaveNameInput ../Escaped", "click SaveButton");
         Assert.Contains("Invalid file name: ../Escaped", Log);
         Assert.False(File.Exists(Path.Combine(LevelsFolder, "..", "Escaped.json")));
+        Assert.DoesNotContain("Save level: ../Escaped", Get<Text>("InGameText/Text").text);
+        Run("type SaveNameInput Final", "click SaveButton");
+        Assert.True(File.Exists(Path.Combine(LevelsFolder, "Final.json")));
     }
 
     [Fact]

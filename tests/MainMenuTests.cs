@@ -86,13 +86,19 @@ public class MainMenuTests : GameTest
     {
         SaveLevel("A", Floor(2, 2));
         SaveCampaign("Tour");
+        SaveCampaign("Loop");
         OpenMenu();
-        Run("click CampaignEditorButton", "click GlobalLevels/GlobalLevelRow(Clone)/ActionButton", "click GlobalLevels/GlobalLevelRow(Clone)/ActionButton");
-        Assert.Equal(new[] { "A", "A" }, CampaignFile("Tour")["Levels"].Select(l => l.ToString()));
+        // A refill selects the first campaign, and the dropdown shows it.
+        Run("click CampaignEditorButton", "choose CampaignsDropdown 1", "type CampaignNameInput Trip", "click CreateCampaignButton");
+        var dropdown = Get<Dropdown>("CampaignsDropdown");
+        Assert.Equal(dropdown.options[0].text, dropdown.captionText.text);
+        var chosen = dropdown.options[1].text;
+        Run("choose CampaignsDropdown 1", "click GlobalLevels/GlobalLevelRow(Clone)/ActionButton", "click GlobalLevels/GlobalLevelRow(Clone)/ActionButton");
+        Assert.Equal(new[] { "A", "A" }, CampaignFile(chosen)["Levels"].Select(l => l.ToString()));
         Assert.Equal(2, Find("CampaignLevels").transform.childCount);
 
         Run("click CampaignLevels/CampaignLevelRow(Clone)[1]/ActionButton");
-        Assert.Equal(new[] { "A" }, CampaignFile("Tour")["Levels"].Select(l => l.ToString()));
+        Assert.Equal(new[] { "A" }, CampaignFile(chosen)["Levels"].Select(l => l.ToString()));
         Assert.Equal(1, Find("CampaignLevels").transform.childCount);
     }
 

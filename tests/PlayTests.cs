@@ -28,6 +28,12 @@ public class PlayTests : GameTest
         Assert.Equal(45, Find("GrassEffects").transform.childCount);
         Assert.Equal(new Vector3(1, 0.5f, 1), Player.position);
         Assert.Equal(0f, Get<Image>("Fader").color.a);
+
+        SaveLevel("Bare", Floor(2, 2));
+        Play("Bare");
+        Assert.Equal(new Vector3(0, 0.5f, 0), Player.position);
+        Assert.Equal("Not Player Spawner", Get<Text>("InGameText/Text").text);
+        Assert.Equal(0f, Get<Image>("Fader").color.a);
     }
 
     [Fact]

@@ -94,6 +94,12 @@ namespace UnityEngine.UI
             }
         }
 
+        public void SetValueWithoutNotify(int input)
+        {
+            _value = Mathf.Clamp(input, 0, Math.Max(options.Count - 1, 0));
+            RefreshShownValue();
+        }
+
         public void RefreshShownValue()
         {
             if (captionText != null) captionText.text = options.Count > 0 ? options[Mathf.Clamp(_value, 0, options.Count - 1)].text : string.Empty;
