@@ -78,32 +78,48 @@ public static class Device
                 break;
             case "click":
                 var button = Find(words[1]).GetComponent<UnityEngine.UI.Button>() ?? throw new ArgumentException(words[1] + " is not a button");
-                if (button.isActiveAndEnabled && button.interactable) button.onClick.Invoke();
+                if (button.isActiveAndEnabled && button.interactable) Handle(button.onClick.Invoke);
                 Frames(1);
                 break;
             case "toggle":
-                Find(words[1]).GetComponent<Toggle>().isOn = words[2] == "on";
+                var toggle = Find(words[1]).GetComponent<Toggle>();
+                Handle(() => toggle.isOn = words[2] == "on");
                 Frames(1);
                 break;
             case "choose":
                 var dropdown = Find(words[1]).GetComponent<Dropdown>();
                 var text = Rest(2);
                 int index = dropdown.options.FindIndex(o => o.text == text);
-                dropdown.value = index >= 0 ? index : int.Parse(text);
+                index = index >= 0 ? index : int.Parse(text);
+                Handle(() => dropdown.value = index);
                 Frames(1);
                 break;
             case "type":
-                Find(words[1]).GetComponent<InputField>().text = Rest(2);
+                var field = Find(words[1]).GetComponent<InputField>();
+                Handle(() => field.text = Rest(2));
                 Frames(1);
                 break;
             case "show":
-                Console.Out.WriteLine(Show(Find(words[1])));
+                Console.Out.WriteLine(Show(Find(Rest(1))));
                 break;
             case "quit":
                 Application.Quit();
                 break;
             default:
                 throw new ArgumentException("unknown command: " + words[0]);
+        }
+    }
+
+    /// <summary>Runs a game handler as the engine does: an exception in it is logged and the game goes on.</summary>
+    private static void Handle(Action handler)
+    {
+        try
+        {
+            handler();
+        }
+        catch (Exception e)
+        {
+            Debug.LogError(e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace);
         }
     }
 

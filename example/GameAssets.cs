@@ -112,7 +112,8 @@ public static class GameAssets
     }
 
     /// <summary>
-    /// Wires, detectors and bridge decks are floor plates; the other voxels fill their cell.
+    /// Wires, detectors and bridge decks are floor plates, a ramp is four steps rising toward its
+    /// forward; the other voxels fill their cell.
     /// </summary>
     private static GameObject VoxelModel(VoxelType type, Material material)
     {
@@ -121,11 +122,11 @@ public static class GameAssets
         LevelObject levelObject = type == VoxelType.Bridge ? model.AddComponent<BridgeObject>()
             : type == VoxelType.EndLevel ? model.AddComponent<EndLevelObject>()
             : model.AddComponent<LevelObject>();
-        var collider = model.AddComponent<BoxCollider>();
+        Collider collider = type == VoxelType.Ramp ? RampSteps(model) : model.AddComponent<BoxCollider>();
         if (type == VoxelType.Circuit || type == VoxelType.Detector || type == VoxelType.Bridge)
         {
-            collider.center = new Vector3(0, -0.45f, 0);
-            collider.size = new Vector3(1, 0.1f, 1);
+            ((BoxCollider)collider).center = new Vector3(0, -0.45f, 0);
+            ((BoxCollider)collider).size = new Vector3(1, 0.1f, 1);
         }
         Inspector.Set(levelObject, "_collider", collider);
         Inspector.Set(levelObject, "_objectRender", model.transform.Find("Render").gameObject);
@@ -135,15 +136,31 @@ public static class GameAssets
             if (levelObject is EndLevelObject endLevel) endLevel.EndLevelAnimator = animator;
             if (levelObject is BridgeObject bridge)
             {
-                var denier = new GameObject("PathDenier") { tag = "Obstacle", layer = LevelLayer };
+                // Across the bridge's cell and down past the deck, where a walking player's
+                // foot-level ray meets it; off the level layer, so that the navmesh bake leaves it out.
+                var denier = new GameObject("PathDenier") { tag = "Obstacle" };
                 denier.transform.SetParent(model.transform, false);
-                denier.transform.localPosition = Vector3.up;
-                denier.AddComponent<BoxCollider>();
+                denier.AddComponent<BoxCollider>().size = new Vector3(1, 2, 1);
                 Inspector.Set(bridge, "_bridgeAnimator", animator);
                 Inspector.Set(bridge, "_pathDenier", denier);
             }
         }
         return model;
+    }
+
+    private static MeshCollider RampSteps(GameObject model)
+    {
+        var steps = new CombineInstance[4];
+        for (int i = 0; i < steps.Length; i++)
+        {
+            float height = (i + 1) * 0.25f;
+            steps[i] = new CombineInstance { mesh = CubeMesh, transform = Matrix4x4.TRS(new Vector3(0, height / 2 - 0.5f, i * 0.25f - 0.375f), Quaternion.identity, new Vector3(1, height, 0.25f)) };
+        }
+        var mesh = new Mesh { name = "RampSteps" };
+        mesh.CombineMeshes(steps, true, true);
+        var collider = model.AddComponent<MeshCollider>();
+        collider.sharedMesh = mesh;
+        return collider;
     }
 
     private static GameObject MakePlayer()

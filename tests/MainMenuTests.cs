@@ -137,6 +137,15 @@ public class MainMenuTests : GameTest
         Assert.Equal(new[] { "Tour_B", "Tour_A", "Tour_B" }, share["LevelsOrder"].Select(l => l.ToString()));
         Assert.Equal(new[] { "Tour_B", "Tour_A" }, share["Levels"].Select(l => l["Name"].ToString()));
         Assert.Equal(2, share["Levels"][0]["LevelVoxels"].Count());
+
+        // Exporting a campaign that names a level deleted in the editor throws in the game's code:
+        // the error is logged and the game goes on.
+        Run("click CampaignEditorPanel/BackButton", "click EditorButton", "frames 125", "choose LoadDropdown A", "click DeleteButton", "click MainMenuButton", "frames 65");
+        Answer(path);
+        Run("click CampaignEditorButton", "click ExportCampaignButton");
+        Assert.Contains("Error: NullReferenceException", Log);
+        Run("click CampaignLevels/CampaignLevelRow(Clone)[1]/ActionButton");
+        Assert.Equal(new[] { "B", "B" }, CampaignFile("Tour")["Levels"].Select(l => l.ToString()));
     }
 
     [Fact]
@@ -156,8 +165,10 @@ public class MainMenuTests : GameTest
         Run("click ImportCampaignButton");
         Assert.Empty(GameAssets.GlobalData.Campaigns);
 
-        Answer(escaping);
+        // The open dialog takes no missing file: it asks again.
+        Answer(Path.Combine(DataPath, "missing.json") + "\n" + escaping);
         Run("click ImportCampaignButton");
+        Assert.Contains("[dialog] no such file", Log);
         Assert.Contains("Invalid campaign or level name", Log);
         Assert.Empty(Directory.GetFiles(LevelsFolder));
 

@@ -50,6 +50,23 @@ public class PlayTests : GameTest
         Run("key Q", "frames 30", "key Q", "frames 30", "key W 10");
         Assert.True(Player.position.x > 1.9f);
         Assert.Equal(1f, Player.position.z, 3);
+
+        // Water is no ground; a ramp facing right climbs to floor 1, whose edge is a drop.
+        SaveLevel("Hill", Floor(7, 3).Where(v => v.Position != new Vector3(1, 0, 0)).Concat(new[]
+        {
+            Voxel(VoxelType.Water, 1, 0, 0), Voxel(VoxelType.PlayerSpawner, 1, 1, 1),
+            new VoxelInfo(VoxelType.Ramp, new Vector3(3, 1, 1), VoxelDirection.Right, 1), Voxel(VoxelType.Rock, 4, 1, 1), Voxel(VoxelType.Rock, 5, 1, 1),
+        }).ToArray());
+        Play("Hill");
+        Run("key S 30");
+        Assert.InRange(Player.position.z, 0.5f, 0.55f);
+        Run("key W 10", "key D 120");
+        Assert.DoesNotContain("Player Collides with Ramp", Log);
+        Assert.Equal(1.5f, Player.position.y, 3);
+        Assert.InRange(Player.position.x, 5.4f, 5.5f);
+        Run("key A 100");
+        Assert.Equal(0.5f, Player.position.y, 3);
+        Assert.True(Player.position.x < 2.5f);
     }
 
     [Fact]
@@ -57,6 +74,10 @@ public class PlayTests : GameTest
     {
         SavePuzzle("Puzzle");
         Play("Puzzle");
+        // The block at (4,1,1) stops the walk, the body turned toward it.
+        Run("point 5 0 1", "press left", "release left", "frames 120");
+        Assert.InRange(Player.position.x, 3f, 3.25f);
+        Assert.Equal(1f, Player.forward.x, 3);
         Run("point 3 0 3", "press left", "release left", "frames 60");
         Assert.InRange(Vector3.Distance(Player.position, new Vector3(3, 0.5f, 3)), 0f, 0.1f);
         Assert.False(Get<Animator>("Player").GetBool("Walk"));
@@ -99,6 +120,11 @@ public class PlayTests : GameTest
     {
         SavePuzzle("Puzzle");
         Play("Puzzle");
+        // The raised bridge stops a walk to a point on it; lowered, it lets the walk across.
+        Run("point 4 0 3", "press left", "release left", "frames 80", "point 6 0 3", "press left", "release left", "frames 60");
+        Assert.InRange(Player.position.x, 3.9f, 4.5f);
+
+        Play("Puzzle");
         Run("key D 36", "keydown Space", "frames 40", "keyup Space", "frames 120");
 
         Assert.True(LevelObjectAt(6, 1, 2).IsOn);
@@ -108,6 +134,8 @@ public class PlayTests : GameTest
         Assert.False(Find("Bridge_Voxel_(6.0, 1.0, 3.0)/PathDenier").activeSelf);
         Assert.True(Get<Animator>("EndLevel_Voxel_(7.0, 1.0, 3.0)").GetBool("Open"));
         Assert.True(LevelObjectAt(7, 1, 3).Collider.isTrigger);
+        Run("point 4 0 3", "press left", "release left", "frames 80", "point 6 0 3", "press left", "release left", "frames 60");
+        Assert.Equal(6f, Player.position.x, 0.15f);
     }
 
     [Fact]

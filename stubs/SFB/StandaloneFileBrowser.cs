@@ -1,6 +1,7 @@
 // Stand-in for the StandaloneFileBrowser plug-in: its dialogs are on the console. The title is
 // printed and the next input line is the chosen path; an empty line is Cancel.
 using System;
+using System.IO;
 
 namespace SFB
 {
@@ -15,6 +16,11 @@ namespace SFB
         public static string[] OpenFilePanel(string title, string directory, string extension, bool multiselect)
         {
             var path = Ask(title);
+            while (path.Length > 0 && !File.Exists(path))
+            {
+                Console.Out.WriteLine("[dialog] no such file: " + path);
+                path = Ask(title);
+            }
             return path.Length == 0 ? new string[0] : new[] { path };
         }
 

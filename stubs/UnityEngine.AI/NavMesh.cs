@@ -37,11 +37,11 @@ namespace UnityEngine.AI
 
         public static NavMeshBuildSettings GetSettingsByID(int agentTypeID) => new NavMeshBuildSettings();
 
-        /// <summary>The highest walkable top under the point that is no more than a step above it.</summary>
+        /// <summary>The highest walkable top at the point that is no more than a step above or below it.</summary>
         internal static float? SurfaceBelow(Vector3 point, float stepHeight)
         {
             var tops = Added.SelectMany(d => d.Surfaces)
-                .Where(b => point.x >= b.min.x && point.x <= b.max.x && point.z >= b.min.z && point.z <= b.max.z && b.max.y <= point.y + stepHeight)
+                .Where(b => point.x >= b.min.x && point.x <= b.max.x && point.z >= b.min.z && point.z <= b.max.z && Mathf.Abs(b.max.y - point.y) <= stepHeight)
                 .Select(b => b.max.y).ToList();
             return tops.Count == 0 ? (float?)null : tops.Max();
         }
@@ -72,10 +72,13 @@ namespace UnityEngine.AI
     public class NavMeshAgent : Behaviour
     {
         private const float StepHeight = 0.6f;
+        private const float Radius = 0.3f;
+        private const float Height = 2f;
         public float speed = 3.5f;
         public float stoppingDistance;
         public bool isStopped;
         private Vector3? _destination;
+        private Vector3? _lastStanding;
 
         public bool isOnNavMesh => isActiveAndEnabled && NavMesh.Added.Count > 0;
         public Vector3 destination => _destination ?? transform.position;
@@ -89,6 +92,20 @@ namespace UnityEngine.AI
 
         public void ResetPath() => _destination = null;
 
+        /// <summary>
+        /// The walkable top the body can stand on at the point: none when there is no baked top within a
+        /// step, or when a solid collider of another object is where the body would be above that step.
+        /// </summary>
+        private float? Standing(Vector3 point)
+        {
+            var top = NavMesh.SurfaceBelow(point, StepHeight);
+            if (!top.HasValue) return null;
+            var body = Bounds.FromMinMax(new Vector3(point.x - Radius, top.Value + StepHeight, point.z - Radius), new Vector3(point.x + Radius, top.Value + Height, point.z + Radius));
+            bool blocked = Engine.LiveComponents<Collider>().Any(c => c.enabled && !c.isTrigger && c.gameObject != gameObject
+                && c.WorldBoxes().Any(b => body.Intersects(b)));
+            return blocked ? null : top;
+        }
+
         internal void Step(float dt)
         {
             if (!isOnNavMesh) return;
@@ -98,11 +115,24 @@ namespace UnityEngine.AI
                 var target = _destination.Value;
                 var flat = new Vector3(target.x, position.y, target.z);
                 if (Vector3.Distance(flat, position) <= Mathf.Max(stoppingDistance, 0.01f)) _destination = null;
-                else position = Vector3.MoveTowards(position, flat, speed * dt);
+                else
+                {
+                    transform.forward = flat - position;
+                    position = Vector3.MoveTowards(position, flat, speed * dt);
+                }
             }
-            var surface = NavMesh.SurfaceBelow(position, StepHeight);
-            if (surface.HasValue) position.y = surface.Value;
-            transform.position = position;
+            var surface = Standing(position);
+            if (surface.HasValue)
+            {
+                position.y = surface.Value;
+                _lastStanding = transform.position = position;
+            }
+            else
+            {
+                // Off the navmesh, or no room for the body: it stays where it stood and a walk ends.
+                if (_lastStanding.HasValue) transform.position = _lastStanding.Value;
+                _destination = null;
+            }
             if (_destination.HasValue)
             {
                 var below = NavMesh.SurfaceBelow(_destination.Value, StepHeight);

@@ -115,7 +115,10 @@ namespace UnityEngine
 
         private static List<Collider> Colliders() => Engine.LiveComponents<Collider>().Where(c => c.enabled).ToList();
 
-        /// <summary>Entry distance of a ray into a box; null when missed or when it starts inside.</summary>
+        /// <summary>
+        /// Entry distance of a ray into a box; null when missed, when it starts inside, or when it runs
+        /// along a face (as a ray along a mesh's surface hits no triangle).
+        /// </summary>
         private static float? Enter(Vector3 origin, Vector3 direction, Bounds box)
         {
             float tMin = float.NegativeInfinity, tMax = float.PositiveInfinity;
@@ -124,7 +127,7 @@ namespace UnityEngine
                 float o = origin[i], d = direction[i], lo = box.min[i], hi = box.max[i];
                 if (System.Math.Abs(d) < 1e-8f)
                 {
-                    if (o < lo || o > hi) return null;
+                    if (o <= lo || o >= hi) return null;
                     continue;
                 }
                 float t1 = (lo - o) / d, t2 = (hi - o) / d;
