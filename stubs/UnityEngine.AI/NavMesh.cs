@@ -1,5 +1,5 @@
 // Stand-in for Unity's navigation (UnityEngine.AI): the navmesh is the set of walkable boxes of the
-// colliders collected at bake time, and an agent walks straight to its destination on top of them.
+// colliders collected at bake time; an agent walks straight to its destination on top of them and keeps to them.
 using System.Collections.Generic;
 using System.Linq;
 
