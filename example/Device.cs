@@ -119,7 +119,7 @@ public static class Device
         }
         catch (Exception e)
         {
-            Debug.LogError(e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace);
+            Debug.LogException(e);
         }
     }
 

@@ -88,8 +88,7 @@ namespace UnityEngine.UI
             set
             {
                 if (value == _value || options.Count == 0) return;
-                _value = Mathf.Clamp(value, 0, options.Count - 1);
-                RefreshShownValue();
+                SetValueWithoutNotify(value);
                 onValueChanged.Invoke(_value);
             }
         }

@@ -57,7 +57,7 @@ namespace UnityEngine
                 }
                 catch (System.Exception e)
                 {
-                    Debug.LogError(e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace);
+                    Debug.LogException(e);
                     Done = true;
                     return;
                 }

@@ -14,6 +14,7 @@ namespace UnityEngine
         public static void Log(object message) => Console.Out.WriteLine(message);
         public static void LogWarning(object message) => Console.Out.WriteLine("Warning: " + message);
         public static void LogError(object message) => Console.Out.WriteLine("Error: " + message);
+        public static void LogException(Exception exception) => LogError(exception.GetType().Name + ": " + exception.Message + "\n" + exception.StackTrace);
     }
 
     public static class Application
