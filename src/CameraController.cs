@@ -124,9 +124,9 @@ public class CameraController : MonoBehaviour
 
     private IEnumerator DoRotation()
     {      
-        // Both sides are folded into -180..180, so the target and the current angle compare in the
-        // same range.
-        while (!Mathf.Approximately(_nextRotation, GetCameraParentRotation()))
+        // The current angle is taken as the target plus the shortest turn between them, so 180 and
+        // -180 compare equal at the seam.
+        while (!Mathf.Approximately(_nextRotation, _nextRotation + Mathf.DeltaAngle(_nextRotation, GetCameraParentRotation())))
         {
             // SmoothDampAngle takes the shortest way across the 180/-180 seam, and _velovity
             // carries over between steps.

@@ -34,8 +34,8 @@ public class Detector : MonoBehaviour {
         if(other.name == "Player" && !_animator.GetBool("Press"))
             _animator.SetBool("Press", true);
 
-        if(other.TryGetComponent(out LevelObject levelObject) && levelObject.VoxelInfo.Type == VoxelType.Movable)
-            if(!_animator.GetBool("Press")) {
+        // A block powers the circuit even when the player already holds the plate down.
+        if(other.TryGetComponent(out LevelObject levelObject) && levelObject.VoxelInfo.Type == VoxelType.Movable) {
                 _animator.SetBool("Press", true);
                 // The circuit search starts from this plate's own LevelObject, not from the block
                 // that landed.

@@ -15,5 +15,7 @@ public enum EditorAction
     Detector,
     Circuit,
     Listener,
-    EndLevel
+    EndLevel,
+    Bridge,
+    SignPost
 }

@@ -95,22 +95,23 @@ public class GameInstaller : Installer
     }
 
     /// <summary>
-    /// An index past the end of the campaign sends the player to the main menu instead of loading
-    /// anything.
+    /// An index past the end of the campaign, or a level no longer saved, sends the player to the
+    /// main menu instead of loading anything.
     /// </summary>
     public void LoadLevelByIndex(int index)
     {
-        if (_currentCampaign.Levels.Count > index)
+        // Campaigns store level names, so the level is looked up by name.
+        _currentLevel = _currentCampaign.Levels.Count > index ? _globalData.Levels.Find(x => x.Name == _currentCampaign.Levels[index]) : null;
+        if (_currentLevel != null)
         {
-            // Campaigns store level names, so the level is looked up by name; a name with no match
-            // leaves _currentLevel null.
-            _currentLevel = _globalData.Levels.Find(x => x.Name == _currentCampaign.Levels[index]);
             Debug.Log("loading Level: " + _currentLevel.Name);
             _levelData.AssingSerializeLevel(_currentLevel);
         }
         else
         {
-            GetComponent<GameUIController>().GoMainMenu();
+            // At once: the screen is still black from the scene load, and a fade-out would be
+            // undone by the level's fade-in.
+            GoMainMenu();
         }
     }
 

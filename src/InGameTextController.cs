@@ -66,7 +66,12 @@ public class InGameTextController : MonoBehaviour
         {
             _inputGame.InputActive = true;
 
-            // The avatar is reset only when game input is being resumed.
+            // The avatar is reset only when game input is being resumed. The player is spawned
+            // after this pop-up wakes, so it is looked up here when it was not found then.
+            if (_player == null)
+            {
+                _player = FindObjectOfType<Player>();
+            }
             if (_player != null)
             {
                 _player.ResetAvatar();

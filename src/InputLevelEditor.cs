@@ -32,6 +32,7 @@ public class InputLevelEditor : InputListener
     private UI_Info _current_Ui_Info;
 
     private EditorActionInfo _templateAction;
+    private bool _isRedoing;
 
     /// <summary>
     /// Each enable starts with no selection, the select tool active, the tooltip hidden and both
@@ -65,7 +66,7 @@ public class InputLevelEditor : InputListener
     }
 
     /// <summary>
-    /// Runs every frame. The first CellObject in the hit list becomes the hovered cell, and the
+    /// Runs every frame. The nearest CellObject in the hit list becomes the hovered cell, and the
     /// previous hovered cell loses its hover flag when a different cell is hit.
     /// </summary>
     private void AssingVoxel(Vector3 cursorPosition)
@@ -73,6 +74,8 @@ public class InputLevelEditor : InputListener
         _ray = Camera.main.ScreenPointToRay(cursorPosition);
 
         _hits = Physics.RaycastAll(_ray.origin, _ray.direction, Mathf.Infinity);
+        // RaycastAll returns the hits in no set order; the nearest cell is the hovered one.
+        System.Array.Sort(_hits, (a, b) => a.distance.CompareTo(b.distance));
 
         foreach (var item in _hits)
         {
@@ -405,7 +408,7 @@ public class InputLevelEditor : InputListener
                     _actionMouseRightButton += Erase;
                     if (_selectedVoxels.Count > 0)
                     {
-                        SetSelectionTo(VoxelType.Listener);
+                        SetSelectionTo(VoxelType.EndLevel);
                     }
                     Debug.Log("Cursor End Level");
                 }
@@ -417,7 +420,7 @@ public class InputLevelEditor : InputListener
 
                     if (_selectedVoxels.Count > 0)
                     {
-                        return;
+                        break;
                     }
 
                     Debug.Log("Cursor Bridge");
@@ -430,7 +433,7 @@ public class InputLevelEditor : InputListener
 
                     if (_selectedVoxels.Count > 0)
                     {
-                        return;
+                        break;
                     }
 
                     Debug.Log("Cursor SignPost");
@@ -608,10 +611,11 @@ public class InputLevelEditor : InputListener
     private void Rock()
     {
         Debug.Log("Paint rock");
-        if (_voxelInRay.VoxelType != VoxelType.Rock)
+        if (_voxelInRay.VoxelType == VoxelType.Empty)
         {
-            // The Erase entry is pushed only when the type changes, so holding the button over a
-            // Rock cell adds no duplicate history. Painting any other tool below follows the same
+            // The Erase entry is pushed only for an empty cell, the one a paint fills, so holding
+            // the button over a painted cell adds no duplicate history and a refused paint over
+            // another voxel leaves none to erase it. Painting any other tool below follows the same
             // rule.
             AddToUndoStack(new EditorActionInfo(EditorAction.Erase, _voxelInRay));
         }
@@ -622,7 +626,7 @@ public class InputLevelEditor : InputListener
     {
         Debug.Log("Paint ground on selected voxels");
 
-        if (target.VoxelType != VoxelType.Rock)
+        if (target.VoxelType == VoxelType.Empty)
         {
             AddToUndoStack(new EditorActionInfo(EditorAction.Erase, target));
         }
@@ -632,7 +636,7 @@ public class InputLevelEditor : InputListener
     private void Ramp()
     {
         Debug.Log("Paint Ramp");
-        if (_voxelInRay.VoxelType != VoxelType.Ramp)
+        if (_voxelInRay.VoxelType == VoxelType.Empty)
         {
             AddToUndoStack(new EditorActionInfo(EditorAction.Erase, _voxelInRay));
         }
@@ -643,7 +647,7 @@ public class InputLevelEditor : InputListener
     {
         Debug.Log("Paint ramp on selected voxels");
 
-        if (target.VoxelType != VoxelType.Ramp)
+        if (target.VoxelType == VoxelType.Empty)
         {
             AddToUndoStack(new EditorActionInfo(EditorAction.Erase, target));
         }
@@ -653,7 +657,7 @@ public class InputLevelEditor : InputListener
     private void Stone()
     {
         Debug.Log("Paint stone");
-        if (_voxelInRay.VoxelType != VoxelType.Stone)
+        if (_voxelInRay.VoxelType == VoxelType.Empty)
         {
             AddToUndoStack(new EditorActionInfo(EditorAction.Erase, _voxelInRay));
         }
@@ -664,7 +668,7 @@ public class InputLevelEditor : InputListener
     {
         Debug.Log("Paint stone on selected voxels");
 
-        if (target.VoxelType != VoxelType.Stone)
+        if (target.VoxelType == VoxelType.Empty)
         {
             AddToUndoStack(new EditorActionInfo(EditorAction.Erase, target));
         }
@@ -674,7 +678,7 @@ public class InputLevelEditor : InputListener
     private void Grass()
     {
         Debug.Log("Paint grass");
-        if (_voxelInRay.VoxelType != VoxelType.Grass)
+        if (_voxelInRay.VoxelType == VoxelType.Empty)
         {
             AddToUndoStack(new EditorActionInfo(EditorAction.Erase, _voxelInRay));
         }
@@ -685,7 +689,7 @@ public class InputLevelEditor : InputListener
     {
         Debug.Log("Paint grass on selected voxels");
 
-        if (target.VoxelType != VoxelType.Grass)
+        if (target.VoxelType == VoxelType.Empty)
         {
             AddToUndoStack(new EditorActionInfo(EditorAction.Erase, target));
         }
@@ -695,7 +699,7 @@ public class InputLevelEditor : InputListener
     private void Metal()
     {
         Debug.Log("Paint metal");
-        if (_voxelInRay.VoxelType != VoxelType.Metal)
+        if (_voxelInRay.VoxelType == VoxelType.Empty)
         {
             AddToUndoStack(new EditorActionInfo(EditorAction.Erase, _voxelInRay));
         }
@@ -706,7 +710,7 @@ public class InputLevelEditor : InputListener
     {
         Debug.Log("Paint metal on selected voxels");
 
-        if (target.VoxelType != VoxelType.Metal)
+        if (target.VoxelType == VoxelType.Empty)
         {
             AddToUndoStack(new EditorActionInfo(EditorAction.Erase, target));
         }
@@ -716,7 +720,7 @@ public class InputLevelEditor : InputListener
     private void Bricks()
     {
         Debug.Log("Paint bricks");
-        if (_voxelInRay.VoxelType != VoxelType.Bricks)
+        if (_voxelInRay.VoxelType == VoxelType.Empty)
         {
             AddToUndoStack(new EditorActionInfo(EditorAction.Erase, _voxelInRay));
         }
@@ -727,7 +731,7 @@ public class InputLevelEditor : InputListener
     {
         Debug.Log("Paint bricks on selected voxels");
 
-        if (target.VoxelType != VoxelType.Bricks)
+        if (target.VoxelType == VoxelType.Empty)
         {
             AddToUndoStack(new EditorActionInfo(EditorAction.Erase, target));
         }
@@ -737,7 +741,7 @@ public class InputLevelEditor : InputListener
     private void Movable()
     {
         Debug.Log("Paint Movable");
-        if (_voxelInRay.VoxelType != VoxelType.Movable)
+        if (_voxelInRay.VoxelType == VoxelType.Empty)
         {
             AddToUndoStack(new EditorActionInfo(EditorAction.Erase, _voxelInRay));
         }
@@ -748,7 +752,7 @@ public class InputLevelEditor : InputListener
     {
         Debug.Log("Paint movable on selected voxels");
 
-        if (target.VoxelType != VoxelType.Movable)
+        if (target.VoxelType == VoxelType.Empty)
         {
             AddToUndoStack(new EditorActionInfo(EditorAction.Erase, target));
         }
@@ -758,7 +762,7 @@ public class InputLevelEditor : InputListener
     private void Water()
     {
         Debug.Log("Paint water");
-        if (_voxelInRay.VoxelType != VoxelType.Water)
+        if (_voxelInRay.VoxelType == VoxelType.Empty)
         {
             AddToUndoStack(new EditorActionInfo(EditorAction.Erase, _voxelInRay));
         }
@@ -769,7 +773,7 @@ public class InputLevelEditor : InputListener
     {
         Debug.Log("Paint water on selected voxels");
 
-        if (target.VoxelType != VoxelType.Water)
+        if (target.VoxelType == VoxelType.Empty)
         {
             AddToUndoStack(new EditorActionInfo(EditorAction.Erase, target));
         }
@@ -787,7 +791,7 @@ public class InputLevelEditor : InputListener
         }
 
         Debug.Log("Paint Player Spawner");
-        if (_voxelInRay.VoxelType != VoxelType.PlayerSpawner)
+        if (_voxelInRay.VoxelType == VoxelType.Empty)
         {
             AddToUndoStack(new EditorActionInfo(EditorAction.Erase, _voxelInRay));
         }
@@ -797,7 +801,7 @@ public class InputLevelEditor : InputListener
     private void Detector()
     {
         Debug.Log("Paint Detector");
-        if (_voxelInRay.VoxelType != VoxelType.Detector)
+        if (_voxelInRay.VoxelType == VoxelType.Empty)
         {
             AddToUndoStack(new EditorActionInfo(EditorAction.Erase, _voxelInRay));
         }
@@ -807,7 +811,7 @@ public class InputLevelEditor : InputListener
     private void Circuit()
     {
         Debug.Log("Paint Circuit");
-        if (_voxelInRay.VoxelType != VoxelType.Circuit)
+        if (_voxelInRay.VoxelType == VoxelType.Empty)
         {
             AddToUndoStack(new EditorActionInfo(EditorAction.Erase, _voxelInRay));
         }
@@ -818,7 +822,7 @@ public class InputLevelEditor : InputListener
     {
         Debug.Log("Paint circuit on selected voxels");
 
-        if (target.VoxelType != VoxelType.Circuit)
+        if (target.VoxelType == VoxelType.Empty)
         {
             AddToUndoStack(new EditorActionInfo(EditorAction.Erase, target));
         }
@@ -828,7 +832,7 @@ public class InputLevelEditor : InputListener
     private void Listener()
     {
         Debug.Log("Paint Listener");
-        if (_voxelInRay.VoxelType != VoxelType.Listener)
+        if (_voxelInRay.VoxelType == VoxelType.Empty)
         {
             AddToUndoStack(new EditorActionInfo(EditorAction.Erase, _voxelInRay));
         }
@@ -838,7 +842,7 @@ public class InputLevelEditor : InputListener
     private void EndLevel()
     {
         Debug.Log("Paint End Level");
-        if (_voxelInRay.VoxelType != VoxelType.EndLevel)
+        if (_voxelInRay.VoxelType == VoxelType.Empty)
         {
             AddToUndoStack(new EditorActionInfo(EditorAction.Erase, _voxelInRay));
         }
@@ -848,7 +852,7 @@ public class InputLevelEditor : InputListener
     private void Bridge()
     {
         Debug.Log("Paint Bridge");
-        if (_voxelInRay.VoxelType != VoxelType.Bridge)
+        if (_voxelInRay.VoxelType == VoxelType.Empty)
         {
             AddToUndoStack(new EditorActionInfo(EditorAction.Erase, _voxelInRay));
         }
@@ -858,7 +862,7 @@ public class InputLevelEditor : InputListener
     private void SignPost()
     {
         Debug.Log("Paint SignPost");
-        if (_voxelInRay.VoxelType != VoxelType.SignPost)
+        if (_voxelInRay.VoxelType == VoxelType.Empty)
         {
             AddToUndoStack(new EditorActionInfo(EditorAction.Erase, _voxelInRay));
         }
@@ -1012,6 +1016,11 @@ public class InputLevelEditor : InputListener
     private void AddToUndoStack(EditorActionInfo action)
     {
         _undoStack.Push(action);
+        // A new edit makes what was undone stale; a redo's own inverse keeps the rest to redo.
+        if (!_isRedoing)
+        {
+            _redoStack.Clear();
+        }
     }
 
     /// <summary>
@@ -1063,6 +1072,12 @@ public class InputLevelEditor : InputListener
             case VoxelType.EndLevel:
                 AddToUndoStack(new EditorActionInfo(EditorAction.EndLevel, cellObject));
                 break;
+            case VoxelType.Bridge:
+                AddToUndoStack(new EditorActionInfo(EditorAction.Bridge, cellObject));
+                break;
+            case VoxelType.SignPost:
+                AddToUndoStack(new EditorActionInfo(EditorAction.SignPost, cellObject));
+                break;
             default:
                 break;
         }
@@ -1103,6 +1118,8 @@ public class InputLevelEditor : InputListener
                 case EditorAction.Circuit:
                 case EditorAction.Listener:
                 case EditorAction.EndLevel:
+                case EditorAction.Bridge:
+                case EditorAction.SignPost:
                     AddToRedoStack(new EditorActionInfo(EditorAction.Erase, _templateAction.Voxel));
                     break;
                 case EditorAction.Erase:
@@ -1172,6 +1189,12 @@ public class InputLevelEditor : InputListener
             case VoxelType.EndLevel:
                 AddToRedoStack(new EditorActionInfo(EditorAction.EndLevel, cellObject));
                 break;
+            case VoxelType.Bridge:
+                AddToRedoStack(new EditorActionInfo(EditorAction.Bridge, cellObject));
+                break;
+            case VoxelType.SignPost:
+                AddToRedoStack(new EditorActionInfo(EditorAction.SignPost, cellObject));
+                break;
             default:
                 break;
         }
@@ -1186,6 +1209,7 @@ public class InputLevelEditor : InputListener
         if (_redoStack.Count > 0)
         {
             _templateAction = _redoStack.Pop();
+            _isRedoing = true;
 
             switch (_templateAction.Action)
             {
@@ -1210,6 +1234,8 @@ public class InputLevelEditor : InputListener
                 case EditorAction.Circuit:
                 case EditorAction.Listener:
                 case EditorAction.EndLevel:
+                case EditorAction.Bridge:
+                case EditorAction.SignPost:
                     AddToUndoStack(new EditorActionInfo(EditorAction.Erase, _templateAction.Voxel));
                     break;
                 case EditorAction.Erase:
@@ -1220,6 +1246,7 @@ public class InputLevelEditor : InputListener
                 default:
                     break;
             }
+            _isRedoing = false;
 
             RunEditorActionInfo(_templateAction);
         }
@@ -1284,6 +1311,12 @@ public class InputLevelEditor : InputListener
                 break;
             case EditorAction.EndLevel:
                 SetVoxel(_voxelInRay, VoxelType.EndLevel);
+                break;
+            case EditorAction.Bridge:
+                SetVoxel(_voxelInRay, VoxelType.Bridge);
+                break;
+            case EditorAction.SignPost:
+                SetVoxel(_voxelInRay, VoxelType.SignPost);
                 break;
             default:
                 break;

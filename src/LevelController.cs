@@ -246,11 +246,11 @@ public class LevelController : MonoBehaviour
                     if (_gridController.GetVoxelObjectByPosition(info.Position + new Vector3(i, j, k)).VoxelType != VoxelType.Empty)
                     {
                        
-                        if(info.Type == VoxelType.SignPost)
+                        // Only a sign post already on the cell opens its text entry; its voxel
+                        // was saved with it. Any other voxel refuses the sign post.
+                        if(info.Type == VoxelType.SignPost && _gridController.GetVoxelObjectByPosition(info.Position).VoxelType == VoxelType.SignPost)
                         {
                             Debug.LogWarning("Enter text");
-                            // If no saved voxel sits at this position, Find returns null and the
-                            // Info read fails.
                             var voxel = _levelData.LevelSerialized.LevelVoxels.Find(x => x.Position == info.Position);
                             if(voxel.Info != String.Empty)
                             {
@@ -313,6 +313,7 @@ public class LevelController : MonoBehaviour
         {   
             GetComponent<UIController>().LogInGame("Not level to load with name "+levelName);
             Debug.Log("Not level to load with name "+levelName);
+            StopBehaviour();
             yield break;
         }
 

@@ -53,7 +53,7 @@ public class PhysicsController : MonoBehaviour
         _currentCollisionForceDiretion.Normalize();
 
         collisionObject.GetComponent<Rigidbody>().AddForceAtPosition(_currentCollisionForceDiretion * _forceCollisionFactor,
-                                                                     collisionObject.GetComponent<Rigidbody>().centerOfMass, 
+                                                                     collisionObject.GetComponent<Rigidbody>().worldCenterOfMass, 
                                                                      ForceMode.Impulse);
         _currentCollisionForceDiretion = Vector3.zero;
     }
@@ -218,7 +218,7 @@ public class PhysicsController : MonoBehaviour
         Debug.Log("Force direction: " + _currentApplyForceDirection.ToString());
         
         _forceTarget.GetComponent<Rigidbody>().AddForceAtPosition(_currentApplyForceDirection * _currentApplyForceModule, 
-                                                                     _forceTarget.GetComponent<Rigidbody>().centerOfMass,
+                                                                     _forceTarget.GetComponent<Rigidbody>().worldCenterOfMass,
                                                                      ForceMode.Impulse);
         // Clearing the target and the charge makes each charge release exactly once.
         ResetApplyForce();

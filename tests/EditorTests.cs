@@ -132,6 +132,28 @@ public class EditorTests : GameTest
         Assert.False(Cell(5, 0, 5).IsSelected);
         Run("click RedoButton");
         Assert.True(Cell(5, 0, 5).IsSelected);
+
+        // A new edit after an undo leaves nothing stale to redo.
+        Run("click UndoButton");
+        Select(6, 0, 6);
+        Run("click RedoButton");
+        Assert.False(Cell(5, 0, 5).IsSelected);
+    }
+
+    [Fact]
+    public void UndoKeepsAVoxelARefusedPaintMetAndBringsBackAnErasedBridge()
+    {
+        SaveLevel("Walls", Voxel(VoxelType.Bricks, 6, 0, 6), Voxel(VoxelType.Bridge, 7, 0, 7));
+        OpenEditor();
+        Run("choose LoadDropdown Walls", "click LoadButton");
+        Paint("Stone", 6, 0, 6);
+        Run("click UndoButton");
+        Assert.Equal(VoxelType.Bricks, Cell(6, 0, 6).VoxelType);
+
+        Erase(7, 0, 7);
+        Run("click UndoButton");
+        Assert.Equal(VoxelType.Bridge, Cell(7, 0, 7).VoxelType);
+        Assert.Equal(2, Voxels.Count);
     }
 
     [Fact]
@@ -196,6 +218,8 @@ public class EditorTests : GameTest
         UnityEngine.Object.FindObjectOfType<LevelController>().LoadLevel("Missing");
         Assert.Contains("Not level to load with name Missing", Log);
         Assert.Equal("Not level to load with name Missing", Get<Text>("InGameText/Text").text);
+        Run("click InGameText/CloseButton", "type SaveNameInput Again", "click SaveButton");
+        Assert.True(File.Exists(Path.Combine(LevelsFolder, "Again.json")));
     }
 
     [Fact]
@@ -227,6 +251,13 @@ public class EditorTests : GameTest
         Assert.Equal("Read me", Get<InputField>("InsertTextInput").text);
         Run("click SaveTextButton", "type SaveNameInput Signs", "click SaveButton");
         Assert.Contains("Read me", File.ReadAllText(Path.Combine(LevelsFolder, "Signs.json")));
+
+        // A sign post over another voxel is refused, and that voxel is kept.
+        Run("click InGameText/CloseButton");
+        Paint("Rock", 3, 0, 3);
+        Paint("SignPost", 3, 0, 3);
+        Assert.False(Find("InsertTextPanel").activeSelf);
+        Assert.Equal(VoxelType.Rock, Voxels.Single(v => v.Position == new Vector3(3, 0, 3)).Type);
     }
 
     [Fact]

@@ -172,6 +172,7 @@ public class PlayTests : GameTest
         SaveExit("One");
         SaveExit("Two");
         SaveCampaign("Run", "One", "Two");
+        SaveCampaign("Lost", "Deleted");
         OpenMenu();
         Run("click PlayCampaignMenuButton", "choose LoadCampaignDropdown Run", "click PlayCampaignButton", "frames 125", "key D 70", "frames 125");
         Assert.Equal(2, Engine.ActiveScene);
@@ -181,6 +182,10 @@ public class PlayTests : GameTest
         Run("key D 70", "frames 65");
         Assert.Equal(0, Engine.ActiveScene);
         Assert.Null(GameAssets.GlobalData.CampaignToPlay);
+
+        // A campaign level no longer saved leads back to the menu.
+        Run("click PlayCampaignMenuButton", "choose LoadCampaignDropdown Lost", "click PlayCampaignButton", "frames 125", "frames 65");
+        Assert.Equal(0, Engine.ActiveScene);
     }
 
     [Fact]

@@ -99,6 +99,7 @@ namespace UnityEngine
         public bool isKinematic;
         public bool useGravity = true;
         public Vector3 centerOfMass;
+        public Vector3 worldCenterOfMass => transform.localToWorldMatrix.MultiplyPoint(centerOfMass);
         public CollisionDetectionMode collisionDetectionMode;
 
         /// <summary>An impulse changes the velocity by force / mass; no turning.</summary>
