@@ -73,7 +73,8 @@ public class Level : MonoBehaviour
 
     /// <summary>
     /// Scans x, then z, then y, so a box first grows upward as a column of consecutive filled
-    /// cells. The first empty cell above an open column closes it through ConsumeGreedyMesh. Cells
+    /// cells. The first empty cell above an open column, or the top of the grid, closes it through
+    /// ConsumeGreedyMesh. Cells
     /// are cleared once used, so no voxel goes into two boxes.
     /// </summary>
     private IEnumerator RunGreedyMesh(Material material, PhysicMaterial physicMaterial)
@@ -130,6 +131,12 @@ public class Level : MonoBehaviour
                         yield return ConsumeGreedyMesh(material);
                     }
                 }
+
+                // A column that reaches the top of the grid has no empty cell above to close it.
+                if (_sizeY > 0)
+                {
+                    yield return ConsumeGreedyMesh(material);
+                }
             }
         }
 
@@ -182,6 +189,12 @@ public class Level : MonoBehaviour
 
                         _sizeZ++;
                         _counter = 0;
+                    }
+                    else
+                    {
+                        // The layer is refused, so the slab search along x starts from no count.
+                        _counter = 0;
+                        break;
                     }
                 }
                 else
@@ -374,6 +387,7 @@ public class Level : MonoBehaviour
 
         foreach (MeshFilter filter in _filters)
         {
+            Destroy(filter.sharedMesh);
             Destroy(filter.gameObject);
         }
 
@@ -392,8 +406,8 @@ public class Level : MonoBehaviour
     }
 
     /// <summary>
-    /// Merges the meshes of active children and hides their objects. A child that has its own
-    /// MeshFilter is also returned by GetComponentInChildren, so its mesh can be added twice.
+    /// Merges the meshes of active children and hides their objects. A child's own MeshFilter is
+    /// taken first, else the first one below it, so each child's mesh is added once.
     /// </summary>
     public void SetAsGameplayLevel(GridData data, Material material, PhysicMaterial physicMaterial)
     {
@@ -412,7 +426,7 @@ public class Level : MonoBehaviour
                     _filters.Add(filter);
                 }
 
-                if (transform.GetChild(i).GetComponentInChildren<MeshFilter>() != null)
+                else if (transform.GetChild(i).GetComponentInChildren<MeshFilter>() != null)
                 {
                     _filters.Add(transform.GetChild(i).GetComponentInChildren<MeshFilter>());
                 }
@@ -446,6 +460,11 @@ public class Level : MonoBehaviour
     /// </summary>
     public void SetAsEditorLevel()
     {
+        // The merged mesh goes with its components; a parent never merged has none.
+        if (_meshFilter != null)
+        {
+            Destroy(_meshFilter.sharedMesh);
+        }
         Destroy(_meshFilter);
         Destroy(_meshRenderer);
         Destroy(_meshCollider);

@@ -26,6 +26,8 @@ public static class MeshFilterExts
     public static void ApplyMeshData(this MeshFilter meshFilter, MeshData meshData)
     {
         meshFilter.mesh.Clear();
+        // The filter's own mesh is replaced below, so it is destroyed rather than left behind.
+        Object.Destroy(meshFilter.mesh);
 
         // Vertices must be set before triangles, because triangle indices are checked against the
         // current vertex count. Normals are recalculated last, once triangles exist.

@@ -64,6 +64,7 @@ public class MeshGenerator : MonoBehaviour
         _mesh.Optimize();
         _mesh.RecalculateNormals();
         _meshFilter.mesh = _mesh;
+        _meshCollider.sharedMesh = _mesh;
         // The buffers are cleared only in the editor; elsewhere they keep this mesh's data until
         // the next ClearList.
         if (Application.isEditor)
@@ -89,7 +90,7 @@ public class MeshGenerator : MonoBehaviour
     private void CreateTriangleVertices(Mesh mesh)
     {
         // Fewer than 3 positions leaves the mesh without vertices, yet CreateTriangles still adds
-        // indices up to 4.
+        // indices up to 2.
         if (_vertexPositions.Length < 3)
         {
             return;
@@ -193,16 +194,19 @@ public class MeshGenerator : MonoBehaviour
     }
 
     /// <summary>
-    /// Indices 3 and 4 require at least 5 vertex positions, even though the vertex check allows 3.
+    /// The second triangle uses indices 3 and 4, so it is added only from 5 vertex positions on.
     /// </summary>
     private void CreateTriangles(Mesh mesh)
     {
         _triangleIndexes.Add(0);
         _triangleIndexes.Add(1);
         _triangleIndexes.Add(2);
-        _triangleIndexes.Add(3);
-        _triangleIndexes.Add(4);
-        _triangleIndexes.Add(2);
+        if (_vertices.Count > 4)
+        {
+            _triangleIndexes.Add(3);
+            _triangleIndexes.Add(4);
+            _triangleIndexes.Add(2);
+        }
         mesh.triangles = _triangleIndexes.ToArray();
     }
     

@@ -11,6 +11,7 @@ public class PartsTests : GameTest
         foreach (var (field, value) in fields) Inspector.Set(generator, field, value);
         Device.Frames(1);
         var mesh = Device.Find("CustomMeshObject").GetComponent<MeshFilter>().sharedMesh;
+        Assert.Same(mesh, Device.Find("CustomMeshObject").GetComponent<MeshCollider>().sharedMesh);
         Object.Destroy(Device.Find("CustomMeshObject"));
         Device.Frames(1);
         return mesh;
@@ -28,6 +29,7 @@ public class PartsTests : GameTest
         var triangle = Generate(MeshType.Triangle, ("_vertexPositions", new[] { Vector3.zero, Vector3.up, Vector3.right, Vector3.one, Vector3.forward }));
         Assert.Equal(5, triangle.vertices.Length);
         Assert.Equal(new Vector2(0, 1), triangle.uv[1]);
+        Assert.Equal(new[] { 0, 1, 2 }, Generate(MeshType.Triangle, ("_vertexPositions", new[] { Vector3.zero, Vector3.up, Vector3.right })).triangles);
 
         var cube = Generate(MeshType.Cube, ("_size", 2f));
         Assert.Equal(14, cube.vertices.Length);

@@ -37,6 +37,24 @@ public class PlayTests : GameTest
     }
 
     [Fact]
+    public void MergedGroundCoversItsVoxelsAndNoEmptyCell()
+    {
+        // A column up to the top of the grid beside a single rock; a rock pair whose probe cell
+        // above is filled, beside an empty cell.
+        SaveLevel("Blocks", Enumerable.Range(0, 5).Select(y => Voxel(VoxelType.Rock, 5, y, 5)).Concat(new[]
+        {
+            Voxel(VoxelType.Rock, 5, 0, 6), Voxel(VoxelType.Rock, 1, 0, 1), Voxel(VoxelType.Rock, 1, 0, 2), Voxel(VoxelType.Rock, 1, 2, 3),
+        }).ToArray());
+        Play("Blocks");
+
+        Assert.True(Physics.Raycast(new Vector3(5, 9, 5), Vector3.down, out var hit, 20));
+        Assert.Equal(4.5f, hit.point.y, 3);
+        Assert.True(Physics.Raycast(new Vector3(5, 9, 6), Vector3.down, out hit, 20));
+        Assert.Equal(0.5f, hit.point.y, 3);
+        Assert.False(Physics.Raycast(new Vector3(2, 9, 1), Vector3.down, out hit, 20));
+    }
+
+    [Fact]
     public void KeysWalkRelativeToTheCameraAndWallsBlock()
     {
         SavePuzzle("Puzzle");

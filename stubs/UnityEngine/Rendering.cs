@@ -9,9 +9,24 @@ namespace UnityEngine
     {
         private Vector3[] _vertices = new Vector3[0];
         public Vector2[] uv = new Vector2[0];
-        public int[] triangles = new int[0];
+        private int[] _triangles = new int[0];
         public Vector3[] normals = new Vector3[0];
         internal List<Bounds> Parts = new List<Bounds>();
+
+        /// <summary>Indices past the vertices are refused with an error, as the engine refuses them.</summary>
+        public int[] triangles
+        {
+            get => _triangles;
+            set
+            {
+                if (value.Any(i => i < 0 || i >= _vertices.Length))
+                {
+                    Debug.LogError("Failed setting triangles. Some indices are referencing out of bounds vertices.");
+                    return;
+                }
+                _triangles = value;
+            }
+        }
 
         public Vector3[] vertices
         {
