@@ -302,8 +302,7 @@ public class MainMenuController : UIController
             _templateDropdownOptionData.text = campaign.Name;
             _dropdownOptions.Add(_templateDropdownOptionData);
         }
-        // SelectCampaign(0) runs only when options exist, so an empty campaign list leaves the
-        // previous selection untouched.
+        // SelectCampaign(0) runs only when options exist; with none left nothing stays selected.
         if (_dropdownOptions.Count > 0)
         {
             foreach (Dropdown.OptionData option in _dropdownOptions)
@@ -312,6 +311,11 @@ public class MainMenuController : UIController
             }
             _campaignsDropdown.SetValueWithoutNotify(0);
             SelectCampaign(0);
+        }
+        else
+        {
+            EraseCampaignLevels();
+            _campaignSelected = null;
         }
         _campaignsDropdown.Hide();
         _campaignsDropdown.RefreshShownValue();
@@ -412,6 +416,10 @@ public class MainMenuController : UIController
     /// </summary>
     public void AddLevelToCampaign(string text)
     {
+        if (_campaignSelected == null)
+        {
+            return;
+        }
         _campaignSelected.Levels.Add(text);
         SaveCampaign(_campaignSelected);
         CreateCampaignLevelObject(text);
@@ -438,6 +446,10 @@ public class MainMenuController : UIController
     
     private void ExportCampaign()
     {
+        if (_campaignSelected == null)
+        {
+            return;
+        }
         _pathExport = StandaloneFileBrowser.SaveFilePanel("Save File", "", _campaignSelected.Name, "json");
         // An empty path means the dialog was cancelled.
         if (_pathExport == string.Empty)

@@ -105,8 +105,9 @@ public class MainMenuTests : GameTest
     [Fact]
     public void EraseTheChosenCampaignOnlyOnceShown()
     {
-        SaveCampaign("One");
-        SaveCampaign("Two");
+        SaveLevel("A", Floor(1, 1));
+        SaveCampaign("One", "A");
+        SaveCampaign("Two", "A");
         OpenMenu();
         Run("click CampaignEditorButton", "click CampaignEditorPanel/BackButton", "click CampaignEditorButton");
         string chosen = Get<Dropdown>("CampaignsDropdown").captionText.text;
@@ -115,6 +116,11 @@ public class MainMenuTests : GameTest
         Assert.False(File.Exists(Path.Combine(CampaignsFolder, chosen + ".json")));
         Assert.Single(Directory.GetFiles(CampaignsFolder));
         Assert.Single(GameAssets.GlobalData.Campaigns);
+
+        // With the last one erased none is chosen: its level rows go and adding a level saves nothing.
+        Run("click EraseCampaignButton", "click GlobalLevels/GlobalLevelRow(Clone)/ActionButton", "frames 1");
+        Assert.Empty(Directory.GetFiles(CampaignsFolder));
+        Assert.DoesNotContain(Find("CampaignLevels").transform.Cast<Transform>(), row => row.gameObject.activeSelf);
     }
 
     [Fact]
