@@ -36,14 +36,14 @@ public class Detector : MonoBehaviour {
 
         // A block powers the circuit even when the player already holds the plate down.
         if(other.TryGetComponent(out LevelObject levelObject) && levelObject.VoxelInfo.Type == VoxelType.Movable) {
-                _animator.SetBool("Press", true);
-                // The circuit search starts from this plate's own LevelObject, not from the block
-                // that landed.
-                CanTurnOnCircuit(GetComponent<LevelObject>());
-                // Once set, later entries are ignored until InitializeDetector runs again,
-                // although exits still release the plate.
-                _activate = true;
-            }
+            _animator.SetBool("Press", true);
+            // The circuit search starts from this plate's own LevelObject, not from the block
+            // that landed.
+            CanTurnOnCircuit(GetComponent<LevelObject>());
+            // Once set, later entries are ignored until InitializeDetector runs again,
+            // although exits still release the plate.
+            _activate = true;
+        }
     }
 
     void OnTriggerExit(Collider other) {
