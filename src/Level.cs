@@ -74,8 +74,7 @@ public class Level : MonoBehaviour
     /// <summary>
     /// Scans x, then z, then y, so a box first grows upward as a column of consecutive filled
     /// cells. The first empty cell above an open column, or the top of the grid, closes it through
-    /// ConsumeGreedyMesh. Cells
-    /// are cleared once used, so no voxel goes into two boxes.
+    /// ConsumeGreedyMesh. Cells are cleared once used, so no voxel goes into two boxes.
     /// </summary>
     private IEnumerator RunGreedyMesh(Material material, PhysicMaterial physicMaterial)
     {
@@ -425,7 +424,6 @@ public class Level : MonoBehaviour
                 {
                     _filters.Add(filter);
                 }
-
                 else if (transform.GetChild(i).GetComponentInChildren<MeshFilter>() != null)
                 {
                     _filters.Add(transform.GetChild(i).GetComponentInChildren<MeshFilter>());
