@@ -22,8 +22,8 @@ public class InputGame : InputListener {
     }
 
     protected override void CheckInputType() {
-        // Type 1 routes the movement keys to the player instead of the camera.
-        _inputType = 1; //Game
+        // The game type routes the movement keys to the player instead of the camera.
+        _inputType = InputType.Game;
     }
 
     private void SetPlayerDestination(Vector3 cursorPosition) {

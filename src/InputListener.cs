@@ -150,31 +150,31 @@ public class InputListener : MonoBehaviour {
     }
 
     /// <summary>
-    /// Input type 0 moves the camera; any other value moves the player.
+    /// The editor input type moves the camera; any other value moves the player.
     /// </summary>
     private void Front() {
-        if(_inputType == 0)
+        if(_inputType == InputType.Editor)
             CameraMoveFront();
         else
             PlayerFront();
     }
 
     private void Back() {
-        if(_inputType == 0)
+        if(_inputType == InputType.Editor)
             CameraMoveBack();
         else
             PlayerBack();
     }
 
     private void Left() {
-        if(_inputType == 0)
+        if(_inputType == InputType.Editor)
             CameraMoveLeft();
         else
             PlayerLeft();
     }
 
     private void Right() {
-        if(_inputType == 0)
+        if(_inputType == InputType.Editor)
             CameraMoveRight();
         else
             PlayerRight();

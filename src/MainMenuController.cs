@@ -69,9 +69,9 @@ public class MainMenuController : UIController
         // data assigned in the inspector.
         _dataAdapter = new DataAdapter(_globalData, GetComponent<UIController>());
         GetComponent<LocalizationController>().InitializeLocalization();
-        // Menu 0 is shown first; RefreshUI then fills every dropdown and level list from the
-        // global data.
-        GoMenu(0);
+        // The main panel is shown first; RefreshUI then fills every dropdown and level list
+        // from the global data.
+        GoMenu((int)MenuType.Main);
         _campaignsDropdown.onValueChanged.AddListener(SelectCampaign);
         _createCampaignButton.onClick.AddListener(CreateCampaign);
         _importCampaignButton.onClick.AddListener(ImportCampaign);
@@ -82,8 +82,8 @@ public class MainMenuController : UIController
     
     
     /// <summary>
-    /// Hides every menu and shows only those whose MenuType cast to int equals type. Type 6 also
-    /// hides the title, and no menu matching means nothing but the title is shown.
+    /// Hides every menu and shows only those whose MenuType cast to int equals type. CampaignEditor
+    /// also hides the title, and no menu matching means nothing but the title is shown.
     /// </summary>
     public void GoMenu(int type)
     {
@@ -96,7 +96,7 @@ public class MainMenuController : UIController
         {
             switch (type)
             {
-                case 6:
+                case (int)MenuType.CampaignEditor:
                     _title.SetActive(false);
                     break;
             }
