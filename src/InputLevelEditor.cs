@@ -237,7 +237,7 @@ public class InputLevelEditor : InputListener
             {
                 if (item.VoxelDirection < VoxelDirection.UpLeft)
                 {
-                    item.VoxelDirection = (VoxelDirection)(item.VoxelDirection + 1);
+                    item.VoxelDirection = item.VoxelDirection + 1;
                     Debug.Log(item.VoxelDirection.ToString());
                 }
                 else

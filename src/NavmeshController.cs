@@ -35,7 +35,7 @@ public class NavmeshController : MonoBehaviour
         List<NavMeshBuildSource> sources = new List<NavMeshBuildSource>();
         // Collects only physics colliders on BuildMask layers inside the same bounds used for the
         // bake, with no markups.
-        NavMeshBuilder.CollectSources(GetBounds(),(int) BuildMask, NavMeshCollectGeometry.PhysicsColliders, 0, new List<NavMeshBuildMarkup>(), sources);
+        NavMeshBuilder.CollectSources(GetBounds(), BuildMask, NavMeshCollectGeometry.PhysicsColliders, 0, new List<NavMeshBuildMarkup>(), sources);
         return sources;
     }
 
