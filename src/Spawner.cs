@@ -64,11 +64,7 @@ public class Spawner
 				// have already run.
 				_spawnObject.SetActive(false);
             }
-
-			_spawnObject = null;
 		}
-
-		_parent = null;
 	}
 
 	public GameObject SpawnWithReturn(GameObject objectToSpawn, Vector3 spawnPosition, Pool poolObject, Transform parent, string objectName, bool beginActive = true)
@@ -117,21 +113,15 @@ public class Spawner
 			_spawnObject.SetActive(false);
         }
 
-		GameObject _final = _spawnObject;
-
-		_spawnObject = null;
-		_parent = null;
-
-		return _final;
+		return _spawnObject;
 	}
 
 	public void SpawnUI(GameObject objectToSpawn, RectTransform parent, Vector3 position, Vector3 scale)
     {
-		RectTransform _parent = parent;
 		// Starts from the prefab's own position and rotation, then overrides the anchored
 		// position.
 		GameObject _spawnObject = Object.Instantiate(objectToSpawn, objectToSpawn.GetComponent<RectTransform>().position, 
-			objectToSpawn.GetComponent<RectTransform>().rotation, _parent);
+			objectToSpawn.GetComponent<RectTransform>().rotation, parent);
 
 		_spawnObject.name = objectToSpawn.name;
 		_spawnObject.GetComponent<RectTransform>().anchoredPosition3D = position;
@@ -141,22 +131,12 @@ public class Spawner
         {
 			_spawnObject.GetComponent<RectTransform>().localScale = scale;
 		}
-
-		_parent = null;
-		_spawnObject = null;
 	}
 
 	public GameObject SpawnUIwithReturn(GameObject objectToSpawn, RectTransform parent, string uiName, Vector3 position, Vector3 scale)
 	{
-		var _spawnObject = objectToSpawn;
-		var _parent = parent;
-
-		_spawnObject = null;
-		_parent = null;
-
-		_parent = parent;
-		_spawnObject = Object.Instantiate(objectToSpawn, objectToSpawn.GetComponent<RectTransform>().position,
-			objectToSpawn.GetComponent<RectTransform>().rotation, _parent);
+		GameObject _spawnObject = Object.Instantiate(objectToSpawn, objectToSpawn.GetComponent<RectTransform>().position,
+			objectToSpawn.GetComponent<RectTransform>().rotation, parent);
 
 		// An empty uiName falls back to the prefab's name, which avoids the "(Clone)" suffix.
 		_spawnObject.name = uiName != string.Empty ? uiName : objectToSpawn.name;
